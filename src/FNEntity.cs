@@ -227,9 +227,8 @@ namespace CYRARIX
         public FNEntity putObj(string key, object val)
         {
             if (key == null) return this;
-            // Unlike put, Add throws on a duplicate key (case-insensitive), so a key can be set
-            // only once.
-            _mapObj.Add(key, val);
+            // Overwrites an existing key (case-insensitive), as put does.
+            _mapObj[key] = val;
             return this;
         }
         /// <summary>根据key获取value</summary>
@@ -263,8 +262,8 @@ namespace CYRARIX
         /// <summary>url字符串中追加参数（不进行编码）</summary>
         public string FillUrl(String url)
         {
-            // A null url becomes the literal text "null" before the query is appended.
-            if (url == null) url = "null";
+            // A null url counts as empty.
+            if (url == null) url = "";
             StringBuilder sb = new StringBuilder();
             sb.Append(url);
             // Picks '?' for a bare url and '&' when a query already exists, so "a?x=1" becomes

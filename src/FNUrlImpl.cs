@@ -54,21 +54,20 @@ namespace CYRARIX
                         }
                         if(obj.getCustomAttributeJsonKey() != null && attrClz == obj.getCustomAttributeJsonKey())
                         {
-                            // Unlike the JSON writer, the full key is used here, "|" aliases
-                            // included, and that whole key is then URL-encoded.
-                            uDJsonKey = ((BaseKeyAttribute)info2).Key;
+                            // As in the JSON writer, only the first of the "|" aliases is used.
+                            uDJsonKey = ((BaseKeyAttribute)info2).Key.Split('|')[0];
                         }
                         else if (obj.getCustomAttributeJsonKeyOut() != null && attrClz == obj.getCustomAttributeJsonKeyOut())
                         {
-                            uDJsonKeyOut = ((BaseKeyAttribute)info2).Key;
+                            uDJsonKeyOut = ((BaseKeyAttribute)info2).Key.Split('|')[0];
                         }
                         else if (attrClz == typeof(JsonKeyAttribute))
                         {
-                            jsonKeyLow = ((JsonKeyAttribute)info2).Key;
+                            jsonKeyLow = ((JsonKeyAttribute)info2).Key.Split('|')[0];
                         }
                         else if (attrClz == typeof(JsonKeyOutAttribute))
                         {
-                            jsonKeyOutLow = ((JsonKeyOutAttribute)info2).Key;
+                            jsonKeyOutLow = ((JsonKeyOutAttribute)info2).Key.Split('|')[0];
                         }
                     }//for end
                     if (hasIgnore){

@@ -174,6 +174,7 @@ namespace CYRARIX
                     // property's attributes would overflow the index.
                     string[] attrKey = new string[100];
                     int keyCnt = 0;
+                    bool isIgnore = false;
                     Action<object> pickKeyFunc = delegate (object o) {
                         // A key such as "uid|userId" lets one property accept several JSON
                         // spellings.
@@ -188,12 +189,10 @@ namespace CYRARIX
                         foreach (object info2 in customAttrs)
                         {
                             Type type3 = info2.GetType();
-                            // An ignore attribute found in this loop skips the property for this
-                            // JSON key only. The flag also stops the key from falling back to the
-                            // dynamic dictionary.
+                            // An ignore attribute skips this property; see isIgnore below.
                             if (type3 == typeof(JsonKeyIgnoreAttribute) || type3 == typeof(JsonKeyInIgnoreAttribute))
                             {
-                                hasIgnore = true;
+                                isIgnore = true;
                                 break;
                             }
                             else if (type3 == typeof(JsonKeyAttribute))
@@ -212,10 +211,6 @@ namespace CYRARIX
                             {
                                 pickKeyFunc(info2);
                             }
-                        }
-                        if (hasIgnore)
-                        {
-                            continue;
                         }
                     }
                     #endregion
@@ -240,6 +235,13 @@ namespace CYRARIX
                     if (!checkKey)
                     {
                         checkKey = string.Equals(name, current.Key, StringComparison.OrdinalIgnoreCase);
+                    }
+                    // An ignored property takes no value, and a key that names it is not kept on
+                    // the entity either.
+                    if (isIgnore)
+                    {
+                        if (checkKey) hasIgnore = true;
+                        continue;
                     }
                     #region 开始赋值
                     if(checkKey)
