@@ -211,7 +211,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return m_Data; }
-            set { m_Data = value; }
         }
 
         internal override void WriteToStringBuilder(StringBuilder aSB, int aIndent, int aIndentInc, JSONTextMode aMode)
@@ -240,7 +239,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return m_Data; }
-            set { m_Data = value; }
         }
 
         internal override void WriteToStringBuilder(StringBuilder aSB, int aIndent, int aIndentInc, JSONTextMode aMode)
@@ -264,7 +262,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return m_Data ? "true" : "false"; }
-            set { m_Data = bool.Parse(value); }
         }
 
         internal override void WriteToStringBuilder(StringBuilder aSB, int aIndent, int aIndentInc, JSONTextMode aMode)
