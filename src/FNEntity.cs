@@ -108,7 +108,8 @@ namespace CYRARIX
         {
             // Lookup order is string map, then a property with the exact name, then a property
             // matching case-insensitively, then the object map. A null stored value in the string
-            // map is returned as null without falling through.
+            // map is returned as null without falling through. The indexer ("Item") takes an
+            // argument, so it is not read as a property.
             try
             {
                 return _mapStr[key];
@@ -118,7 +119,7 @@ namespace CYRARIX
             if (key != null && key.Length > 0)
             {
                 PropertyInfo p = this.GetType().GetProperty(key);
-                if (p != null)
+                if (p != null && p.GetIndexParameters().Length == 0)
                 {
                     object obj = p.GetValue(this, null);
                     if (obj != null) return obj.ToString();

@@ -3,6 +3,7 @@ namespace CYRARIX
     using SimpleJSON;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Reflection;
     using System.Text;
     using System;
@@ -29,8 +30,9 @@ namespace CYRARIX
         internal static string listToString(IList list)
         {
             // Each element is wrapped in JSONObjectAll, which writes the element's own ToString()
-            // verbatim. An element is therefore emitted as raw JSON only if its ToString() already
-            // yields JSON. A null list gives "[]".
+            // (numbers in the invariant culture) verbatim, and a null element as null. An element
+            // is therefore emitted as raw JSON only if its ToString() already yields JSON. A null
+            // list gives "[]".
             JSONArray json = new JSONArray();
             if (list != null)
             {
@@ -60,6 +62,10 @@ namespace CYRARIX
             {
                 return list;
             }
+            if (json == null)
+            {
+                return list;
+            }
 
             // Add is called through reflection on the closed List<T>, so the same call site serves
             // both the entity branch and the base-type branch.
@@ -72,11 +78,12 @@ namespace CYRARIX
                     FNEntity obj = (FNEntity)Activator.CreateInstance(type);
                     // An element may be either a JSON string holding serialized JSON or an inline
                     // object. An empty Value means it is an object, so that object is
-                    // re-serialized before being handed to fromJson.
+                    // re-serialized before being handed to fromJson; a null element gives an
+                    // empty entity.
                     string jsonStr = jsonNode.Value;
                     if (jsonStr == null || jsonStr == "")
                     {
-                        jsonStr = jsonNode.AsObject.ToString();
+                        jsonStr = jsonNode.AsObject?.ToString();
                     }
                     obj.fromJson(jsonStr);
                     method.Invoke(list, new object[] { obj });
@@ -609,9 +616,9 @@ namespace CYRARIX
                 }
                 else
                 {
-                    // Numbers are written from val.ToString(), so the output follows the current
-                    // culture's number format.
-                    json.Add(key, new JSONNumber(val.ToString()));
+                    // Numbers are written in the invariant culture, as JSON needs a '.' decimal
+                    // point whatever the current culture.
+                    json.Add(key, new JSONNumber(Convert.ToString(val, CultureInfo.InvariantCulture)));
                 }
             }
             else if (type == typeof(bool))
@@ -873,8 +880,9 @@ namespace CYRARIX
         internal class JSONObjectAll : JSONNode
         {
             /// <summary>
-            /// A node that serializes as the wrapped object's ToString(). Value returns the same
-            /// text, and the Tag reports Object so SimpleJSON treats it as a container.
+            /// A node that serializes as the wrapped object's ToString() in the invariant culture,
+            /// or as null. Value returns the same text, and the Tag reports Object so SimpleJSON
+            /// treats it as a container.
             /// </summary>
             private object m_Data;
 
@@ -895,7 +903,7 @@ namespace CYRARIX
             {
                 get
                 {
-                    return this.m_Data.ToString();
+                    return this.m_Data == null ? "null" : Convert.ToString(this.m_Data, CultureInfo.InvariantCulture);
                 }
                 set
                 {
@@ -905,7 +913,7 @@ namespace CYRARIX
 
             internal override void WriteToStringBuilder(StringBuilder aSB, int aIndent, int aIndentInc, JSONTextMode aMode)
             {
-                aSB.Append(m_Data.ToString());
+                aSB.Append(Value);
             }
         }
     }

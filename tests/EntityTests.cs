@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using CYRARIX;
 using Xunit;
 
@@ -86,6 +87,8 @@ namespace CYRARIX.Tests
             Assert.Equal(new[] { 1, 2 }, FNEntity.parseList<int>("[1,2]"));
             Assert.Equal("cat", FNEntity.parseList<Pet>("[{\"kind\":\"cat\"}]")[0].Kind);
             Assert.Empty(FNEntity.parseList<int>("[1,"));
+            Assert.Empty(FNEntity.parseList<int>("{}"));
+            Assert.Null(FNEntity.parseList<Pet>("[null]")[0].Kind);
             Assert.Equal("cat", FNEntity.parseValue<Pet>("{\"kind\":\"cat\"}", null).Kind);
         }
 
@@ -101,6 +104,24 @@ namespace CYRARIX.Tests
 
             FNParam p = new FNParam("{\"a\":\"x\\\"y\\u00e9\",\"n\":[1,2],\"o\":{\"k\":true}}");
             Assert.Equal("{\"a\":\"x\\\"y\u00e9\",\"n\":[1,2],\"o\":{\"k\":\"true\"}}", p.toJson());
+
+            // JSON numbers keep a '.' decimal point under a culture that writes a comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                FNEntity e = new FNEntity();
+                e.putObj("f", 1.5);
+                e.putObj("list", new List<double> { 2.5 });
+                Assert.Equal("{\"f\":1.5,\"list\":[2.5]}", e.toJson());
+                Assert.Equal("[2.5]", e["list"]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -178,6 +199,8 @@ namespace CYRARIX.Tests
             FNEntity copy = new FNEntity(e);
             Assert.Equal("{\"a\":\"1\",\"b\":\"2\",\"list\":[1,2]}", copy.toJson());
             Assert.Equal("[1,2]", new FNEntity().from(e)["list"]);
+            e.putObj("item", "x");
+            Assert.Equal("x", e.get("Item"));
         }
 
         [Fact]
