@@ -129,11 +129,11 @@ namespace CYRARIX
                 {
                     // "Item" is skipped because it is the indexer, which cannot be read without an
                     // argument.
-                    foreach (PropertyInfo file in this.GetType().GetProperties())
+                    foreach (PropertyInfo info in this.GetType().GetProperties())
                     {
-                        if (file.Name != "Item" && String.Equals(file.Name, key, StringComparison.OrdinalIgnoreCase))
+                        if (info.Name != "Item" && String.Equals(info.Name, key, StringComparison.OrdinalIgnoreCase))
                         {
-                            object obj = file.GetValue(this, null);
+                            object obj = info.GetValue(this, null);
                             if (obj != null) return obj.ToString();
                         }
                     }

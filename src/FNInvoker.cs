@@ -59,11 +59,11 @@ namespace CYRARIX
                 {
                     // Keys are copied to an array because RemoveBack modifies the dictionary
                     // during the loop.
-                    foreach (string file in _backs.Keys.ToArray())
+                    foreach (string key in _backs.Keys.ToArray())
                     {
-                        if (String.Equals(apiName, _backs[file].ApiName, StringComparison.OrdinalIgnoreCase))
+                        if (String.Equals(apiName, _backs[key].ApiName, StringComparison.OrdinalIgnoreCase))
                         {
-                            RemoveBack(file);
+                            RemoveBack(key);
                         }
                     }
                 }

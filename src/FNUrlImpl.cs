@@ -23,9 +23,9 @@ namespace CYRARIX
                 return "";
             }
 
-            // Despite its name, this flag is true once the first pair has been written. It puts
-            // "&" before each later pair, for example "a=1&b=2".
-            bool isFirst = false;
+            // True once the first pair has been written. It puts "&" before each later pair, for
+            // example "a=1&b=2".
+            bool hasPair = false;
             foreach (PropertyInfo info in obj.GetType().GetProperties())
             {
                 if (info.Name == "Item"){
@@ -43,10 +43,10 @@ namespace CYRARIX
                     string jsonKeyOutLow = null;
                     bool hasIgnore = false;
 
-                    foreach (object info2 in customAttrs)
+                    foreach (object attr in customAttrs)
                     {
                         //获取最低key
-                        System.Type attrClz = info2.GetType();
+                        System.Type attrClz = attr.GetType();
                         if (attrClz == typeof(JsonKeyIgnoreAttribute))
                         {
                             hasIgnore = true;
@@ -55,19 +55,19 @@ namespace CYRARIX
                         if(obj.getCustomAttributeJsonKey() != null && attrClz == obj.getCustomAttributeJsonKey())
                         {
                             // As in the JSON writer, only the first of the "|" aliases is used.
-                            uDJsonKey = ((BaseKeyAttribute)info2).Key.Split('|')[0];
+                            uDJsonKey = ((BaseKeyAttribute)attr).Key.Split('|')[0];
                         }
                         else if (obj.getCustomAttributeJsonKeyOut() != null && attrClz == obj.getCustomAttributeJsonKeyOut())
                         {
-                            uDJsonKeyOut = ((BaseKeyAttribute)info2).Key.Split('|')[0];
+                            uDJsonKeyOut = ((BaseKeyAttribute)attr).Key.Split('|')[0];
                         }
                         else if (attrClz == typeof(JsonKeyAttribute))
                         {
-                            jsonKeyLow = ((JsonKeyAttribute)info2).Key.Split('|')[0];
+                            jsonKeyLow = ((JsonKeyAttribute)attr).Key.Split('|')[0];
                         }
                         else if (attrClz == typeof(JsonKeyOutAttribute))
                         {
-                            jsonKeyOutLow = ((JsonKeyOutAttribute)info2).Key.Split('|')[0];
+                            jsonKeyOutLow = ((JsonKeyOutAttribute)attr).Key.Split('|')[0];
                         }
                     }//for end
                     if (hasIgnore){
@@ -90,12 +90,12 @@ namespace CYRARIX
                 // as "key=".
                 if (jsonKey != null && jsonKey.Length > 0 && val != null)
                 {
-                    if (isFirst)
+                    if (hasPair)
                         sb.Append('&');
                     sb.Append(UrlEncode(jsonKey));
                     sb.Append("=");
                     sb.Append(val == null ? "" : UrlEncode(val.ToString()));
-                    isFirst = true;
+                    hasPair = true;
                 }
             }//for each
              //动态添加的键
@@ -106,27 +106,27 @@ namespace CYRARIX
                 object val = keyValue.Value;
                 if (key != null && key.Length > 0 && val != null)
                 {
-                    if (isFirst)
+                    if (hasPair)
                         sb.Append('&');
                     sb.Append(UrlEncode(key));
                     sb.Append("=");
                     sb.Append(val == null ? "" : UrlEncode(val.ToString()));
-                    isFirst = true;
+                    hasPair = true;
                 }
             }
-            System.Collections.Generic.Dictionary<string, object> dic2 = obj.getDictionaryObj();
-            foreach (System.Collections.Generic.KeyValuePair<string, object> keyValue in dic2)
+            System.Collections.Generic.Dictionary<string, object> dicObj = obj.getDictionaryObj();
+            foreach (System.Collections.Generic.KeyValuePair<string, object> keyValue in dicObj)
             {
                 string key = keyValue.Key;
                 object val = keyValue.Value;
                 if (key != null && key.Length > 0 && val != null)
                 {
-                    if (isFirst)
+                    if (hasPair)
                         sb.Append('&');
                     sb.Append(UrlEncode(key));
                     sb.Append("=");
                     sb.Append(val == null ? "" : UrlEncode(val.ToString()));
-                    isFirst = true;
+                    hasPair = true;
                 }
             }
 

@@ -193,30 +193,30 @@ namespace CYRARIX
                     };
                     if (customAttrs != null && customAttrs.Length > 0)
                     {
-                        foreach (object info2 in customAttrs)
+                        foreach (object attr in customAttrs)
                         {
-                            Type type3 = info2.GetType();
+                            Type attrType = attr.GetType();
                             // An ignore attribute skips this property; see isIgnore below.
-                            if (type3 == typeof(JsonKeyIgnoreAttribute) || type3 == typeof(JsonKeyInIgnoreAttribute))
+                            if (attrType == typeof(JsonKeyIgnoreAttribute) || attrType == typeof(JsonKeyInIgnoreAttribute))
                             {
                                 isIgnore = true;
                                 break;
                             }
-                            else if (type3 == typeof(JsonKeyAttribute))
+                            else if (attrType == typeof(JsonKeyAttribute))
                             {
-                                pickKeyFunc(info2);
+                                pickKeyFunc(attr);
                             }
-                            else if (type3 == typeof(JsonKeyInAttribute))
+                            else if (attrType == typeof(JsonKeyInAttribute))
                             {
-                                pickKeyFunc(info2);
+                                pickKeyFunc(attr);
                             }
-                            else if ((obj.getCustomAttributeJsonKey() != null) && (type3 == obj.getCustomAttributeJsonKey()))
+                            else if ((obj.getCustomAttributeJsonKey() != null) && (attrType == obj.getCustomAttributeJsonKey()))
                             {
-                                pickKeyFunc(info2);
+                                pickKeyFunc(attr);
                             }
-                            else if ((obj.getCustomAttributeJsonKeyIn() != null) && (type3 == obj.getCustomAttributeJsonKeyIn()))
+                            else if ((obj.getCustomAttributeJsonKeyIn() != null) && (attrType == obj.getCustomAttributeJsonKeyIn()))
                             {
-                                pickKeyFunc(info2);
+                                pickKeyFunc(attr);
                             }
                         }
                     }
@@ -291,22 +291,22 @@ namespace CYRARIX
                 {
                     // Leftover keys are stored by node kind: scalars as strings, objects as
                     // FNParam, and arrays as typed lists.
-                    Type type4 = current.Value.GetType();
+                    Type nodeType = current.Value.GetType();
                     //简单类型
-                    if (type4 == typeof(string) || type4 == typeof(int)
-                     || type4 == typeof(float)  || type4 == typeof(double)
-                     || type4 == typeof(long) || type4 == typeof(bool))
+                    if (nodeType == typeof(string) || nodeType == typeof(int)
+                     || nodeType == typeof(float)  || nodeType == typeof(double)
+                     || nodeType == typeof(long) || nodeType == typeof(bool))
                     {
                         obj.put(current.Key, (string)current.Value ?? "");
                     }
                     //一个json对象
-                    else if (type4 == typeof(JSONObject))
+                    else if (nodeType == typeof(JSONObject))
                     {
                         FNParam param = new FNParam(current.Value.ToString());
                         obj.putObj(current.Key, param);
                     }
                     //jsonArr
-                    else if(type4 == typeof(JSONArray))
+                    else if(nodeType == typeof(JSONArray))
                     {
                         JSONArray arr = current.Value.AsArray;
                         if (arr.Count > 0)
@@ -314,10 +314,10 @@ namespace CYRARIX
                             // The list's element type is chosen from the first element only, so
                             // mixed arrays are converted by that first element's kind. An empty
                             // array is not stored at all.
-                            type4 = arr[0].GetType();
+                            nodeType = arr[0].GetType();
                             IList list = null;
                             //解析jsonArray
-                            if (type4 == typeof(JSONString))
+                            if (nodeType == typeof(JSONString))
                             {
                                 list = new List<string>();
                                 foreach (JSONNode jsonNode in arr)
@@ -325,7 +325,7 @@ namespace CYRARIX
                                     list.Add(jsonNode.Value);
                                 }
                             }
-                            else if (type4 == typeof(JSONNumber))
+                            else if (nodeType == typeof(JSONNumber))
                             {
                                 //int 与 double, long暂未实现
                                 if (arr[0].Value.Contains("."))
@@ -345,7 +345,7 @@ namespace CYRARIX
                                     }
                                 }
                             }
-                            else if (type4 == typeof(JSONBool))
+                            else if (nodeType == typeof(JSONBool))
                             {
                                 list = new List<bool>();
                                 {
@@ -355,7 +355,7 @@ namespace CYRARIX
                                     }
                                 }
                             }
-                            else if (type4 == typeof(JSONObject))
+                            else if (nodeType == typeof(JSONObject))
                             {
                                 list = new List<FNParam>();
                                 foreach (JSONNode jsonNode in arr)
@@ -378,7 +378,7 @@ namespace CYRARIX
         //json转 ListType, return is good
         private static bool JSONNodeToList(JSONNode jsonNode, Type type, ref object outObj)
         {
-            bool outIsBase = false;
+            bool isList = false;
             Type genType = null;
             try
             {
@@ -394,7 +394,7 @@ namespace CYRARIX
             {
                 // Returns true for any List<> type, even when the node is null or not an array. In
                 // that case outObj keeps the placeholder object the caller passed in.
-                outIsBase = true;
+                isList = true;
                 if (jsonNode != null)
                 {
                     JSONArray arr = jsonNode.AsArray;
@@ -408,20 +408,20 @@ namespace CYRARIX
                         //FNEntity[]
                         if (childType.IsSubclassOf(typeof(FNEntity)))
                         {
-                            foreach (JSONNode jsonNode3 in arr)
+                            foreach (JSONNode childNode in arr)
                             {
                                 FNEntity obj = (FNEntity)Activator.CreateInstance(childType);
-                                JSONObjectToFNEntity(jsonNode3.AsObject, obj);
+                                JSONObjectToFNEntity(childNode.AsObject, obj);
                                 method.Invoke(list, new object[] { obj });
                             }
                         }
                         //base type
                         else
                         {
-                            foreach (JSONNode jsonNode2 in arr)
+                            foreach (JSONNode childNode in arr)
                             {
                                 object obj = new object();
-                                if (JSONNodeToBaseType(jsonNode2, childType, ref obj))
+                                if (JSONNodeToBaseType(childNode, childType, ref obj))
                                 {
                                     method.Invoke(list, new object[] { obj });
                                 }
@@ -431,7 +431,7 @@ namespace CYRARIX
                     }
                 }//if end
             }//if type end
-            return outIsBase;
+            return isList;
         }
 
         //json转 基本类型, return is good
@@ -745,23 +745,23 @@ namespace CYRARIX
                     string udpJsonKeyOut = null;
                     bool hasIgnore = false;
 
-                    foreach (object info2 in customAttrs)
+                    foreach (object attr in customAttrs)
                     {
-                        Type attrClz = info2.GetType();
+                        Type attrClz = attr.GetType();
                         //获取最低key
                         if (jsonOutAttrType != null && attrClz == jsonOutAttrType)
                         {
                             // Only the first alias of a "|"-separated key is used for output, so
                             // the other aliases are accepted on input only.
-                            udpJsonKeyOut = ((BaseKeyAttribute)info2).Key.Split('|')[0];
+                            udpJsonKeyOut = ((BaseKeyAttribute)attr).Key.Split('|')[0];
                         }
                         else if (obj.getCustomAttributeJsonKeyOut() != null && attrClz == obj.getCustomAttributeJsonKeyOut())
                         {
-                            uDJsonKeyOut = ((BaseKeyAttribute)info2).Key.Split('|')[0];
+                            uDJsonKeyOut = ((BaseKeyAttribute)attr).Key.Split('|')[0];
                         }
                         else if (obj.getCustomAttributeJsonKey() != null && attrClz == obj.getCustomAttributeJsonKey())
                         {
-                            uDJsonKey = ((BaseKeyAttribute)info2).Key.Split('|')[0];
+                            uDJsonKey = ((BaseKeyAttribute)attr).Key.Split('|')[0];
                         }
                         //ignore
                         else if (attrClz == typeof(JsonKeyIgnoreAttribute) || attrClz == typeof(JsonKeyOutIgnoreAttribute))
@@ -772,11 +772,11 @@ namespace CYRARIX
                         //normal
                         else if (attrClz == typeof(JsonKeyAttribute))
                         {
-                            jsonKeyLow = ((JsonKeyAttribute)info2).Key.Split('|')[0];
+                            jsonKeyLow = ((JsonKeyAttribute)attr).Key.Split('|')[0];
                         }
                         else if (attrClz == typeof(JsonKeyOutAttribute))
                         {
-                            jsonKeyOutLow = ((JsonKeyOutAttribute)info2).Key.Split('|')[0];
+                            jsonKeyOutLow = ((JsonKeyOutAttribute)attr).Key.Split('|')[0];
                             // A JsonKeyOutAttribute ends the attribute scan, so attributes listed
                             // after it are not examined.
                             break;
@@ -846,11 +846,11 @@ namespace CYRARIX
                     BaseTypeAddToJSONNode(json, type, key, val, withNull, jsonOutAttrType);
                 }
             }
-            Dictionary<string, object> dic2 = obj.getDictionaryObj();
-            foreach (KeyValuePair<string, object> keyValue2 in dic2)
+            Dictionary<string, object> dicObj = obj.getDictionaryObj();
+            foreach (KeyValuePair<string, object> keyValue in dicObj)
             {
-                string key = keyValue2.Key;
-                object val = keyValue2.Value;
+                string key = keyValue.Key;
+                object val = keyValue.Value;
                 if (val == null)
                 {
                     if (withNull)
