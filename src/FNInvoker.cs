@@ -55,7 +55,7 @@ namespace CYRARIX
             {
                 // For setCallback* APIs or calls with _keep_ true, older callbacks for the same
                 // API name are dropped so only the newest stays registered.
-                if (apiName.ToLower().StartsWith("setcallback") || param.get<bool>("_keep_", false)) // 以setCallback开头的方法，或者配置keep属性为true的接口，这个接口只会剩最新的1条记录
+                if (apiName.ToLower().StartsWith("setcallback") || param.get<bool>(FNParam.KEY_KEEP, false)) // 以setCallback开头的方法，或者配置keep属性为true的接口，这个接口只会剩最新的1条记录
                 {
                     // Keys are copied to an array because RemoveBack modifies the dictionary
                     // during the loop.
@@ -74,7 +74,7 @@ namespace CYRARIX
                 _backs[id] = meta;
                 // The ID travels inside the parameters so the plugin can echo it back in the
                 // result.
-                param["_id_"] = id; // 透传ID
+                param[FNParam.KEY_ID] = id; // 透传ID
             }
 
             String retValue = null;
@@ -97,14 +97,14 @@ namespace CYRARIX
             if (jsonStr == null || jsonStr == "") return;
             FNResult result = new FNResult(jsonStr);
 
-            String id = result["_id_"];
+            String id = result[FNParam.KEY_ID];
             if (id == null) return;
             FNBack back = null;
             if (_backs.ContainsKey(id))
             {
                 back = _backs[id].Callback;
             }
-            String keep = result["_keep_"];
+            String keep = result[FNParam.KEY_KEEP];
             // Callbacks are one-shot unless the result itself says _keep_ is "true"; removal
             // happens before the callback runs.
             if (keep == null || !string.Equals(keep, "true", StringComparison.OrdinalIgnoreCase)) RemoveBack(id);  // 不是保留
@@ -112,7 +112,7 @@ namespace CYRARIX
             {
                 if (ObserveOnCallback != null)
                 {
-                    String apiName = result["_api_"];
+                    String apiName = result[FNParam.KEY_API];
                     // data is cast to string, so a non-string data value would throw here.
                     ObserveOnCallback(apiName, result.code, result.msg, (string)result.data);
                 }
